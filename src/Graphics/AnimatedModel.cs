@@ -223,6 +223,7 @@ namespace PizzaCommander.Graphics
                     // matches subset i of the mesh. The draw loops depend on this when they call
                     // DrawSubset(i).
                     materials = new Material[setMaterials.Length];
+                    numberOfAttributes = setMaterials.Length;
                     for(int i = 0; i < setMaterials.Length; i++)
                     {
 						// The default texture name comes from the material's texture filename,
@@ -364,7 +365,7 @@ namespace PizzaCommander.Graphics
                     setFilename += ".x";
 
                 modelFilename = setFilename;
-                string modelFullname = Directories.ModelsDirectory + "\\" + modelFilename;
+                string modelFullname = Path.Combine(Directories.ModelsDirectory, modelFilename);
 
                 if(!File.Exists(modelFullname))
                 {
