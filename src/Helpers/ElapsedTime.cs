@@ -9,11 +9,16 @@ namespace PizzaCommander.Helpers
 	public static class ElapsedTime
 	{
 		/// <summary>
+		/// When the program started.
+		/// </summary>
+		private static readonly DateTime startTime = Process.GetCurrentProcess().StartTime;
+
+		/// <summary>
 		/// Milliseconds since the program started.
 		/// </summary>
 		public static float MsTotal
 		{
-			get { return (float)(DateTime.Now - Process.GetCurrentProcess().StartTime).TotalMilliseconds; }
+			get { return (float)(DateTime.Now - startTime).TotalMilliseconds; }
 		}
 	}
 }

@@ -236,7 +236,12 @@ namespace Microsoft.DirectX.Direct3D
 
         public int NumberBytesPerVertex
         {
-            get { return declaration.Sum(e => e.DeclarationType == DeclarationType.Float3 ? 12 : e.DeclarationType == DeclarationType.Float2 ? 8 : 0); }
+            get { return declaration.Sum(e => SizeOf(e.DeclarationType)); }
+        }
+
+        private static short SizeOf(DeclarationType type)
+        {
+            return (short)(type == DeclarationType.Float3 ? 12 : type == DeclarationType.Float2 ? 8 : 0);
         }
 
         internal static VertexElement[] DeclaratorFromFormat(VertexFormats format)
@@ -248,7 +253,7 @@ namespace Microsoft.DirectX.Direct3D
                 if ((format & formats[i]) == 0)
                     continue;
                 elements.Add(new VertexElement(0, offset, types[i], DeclarationMethod.Default, usages[i], 0));
-                offset += (short)(types[i] == DeclarationType.Float3 ? 12 : 8);
+                offset += SizeOf(types[i]);
             }
             elements.Add(VertexElement.VertexDeclarationEnd);
             return elements.ToArray();

@@ -132,7 +132,6 @@ namespace Microsoft.DirectX.Direct3D
             foreach (XNode node in parent.Children.Where(c => c.Type == "Frame"))
             {
                 Frame frame = allocate.CreateFrame(node.Name);
-                frame.TransformationMatrix = Matrix.Identity;
                 if (node.Name != null)
                     frames[node.Name] = frame;
                 ReadFrame(node, frame, allocate, materials);
