@@ -308,8 +308,9 @@ namespace PizzaCommander.Graphics
                 }
                 catch (Exception ex)
                 {
-                    // The exception is only logged. The container stays in the hierarchy, possibly
-                    // with MeshData and materials partly set.
+                    // The exception is logged. The container stays in the hierarchy without
+                    // materials, so the draw loops skip it, as MeshData may not be set.
+                    materials = null;
                     Log.Write("Failed to load the animated model meshes: " + ex.ToString());
                 }
             }
