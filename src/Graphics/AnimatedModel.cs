@@ -496,10 +496,10 @@ namespace PizzaCommander.Graphics
                     // AdvanceTime takes a delta, so the controller's current time is subtracted. A
                     // negative delta, for example after the speed factor is lowered, is clamped to
                     // zero, and the animation then holds still until the absolute time catches up.
-                    double newTime = currentAnimationTime - rootFrame.AnimationController.Time;
-                    if(newTime < 0.0d)
-                        newTime = 0.0f;
-                    rootFrame.AnimationController.AdvanceTime(newTime);
+                    double timeDelta = currentAnimationTime - rootFrame.AnimationController.Time;
+                    if(timeDelta < 0.0d)
+                        timeDelta = 0.0f;
+                    rootFrame.AnimationController.AdvanceTime(timeDelta);
                 }
             }
 
